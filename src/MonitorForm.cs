@@ -48,6 +48,9 @@ namespace Galsanor.Comms.Win
       // half.
       dpiScalingFactor = g.DpiX / 96.0;
       defaultRowHeight = (int)(16.0 * dpiScalingFactor);
+      // A row must hold a whole line of the grid's font and the cell's padding, or Mono draws no
+      // text in it.
+      defaultRowHeight = Math.Max(defaultRowHeight, dgv.DefaultCellStyle.Font.Height + 4);
 
       dgv.RowTemplate.Height = defaultRowHeight;
       foreach (DataGridViewColumn c in dgv.Columns)
@@ -162,11 +165,18 @@ namespace Galsanor.Comms.Win
     private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
     {
       // filter events
-      var filter = "";
+      addressFilter = null;
       if (!string.IsNullOrWhiteSpace(filterComboBox.Text) && filterComboBox.Text != ALL_ITEMS)
-        filter = string.Format("address='{0}'", filterComboBox.Text.Replace("'", "''"));
-      var dt = (DataTable)dgv.DataSource;
-      dt.DefaultView.RowFilter = filter;
+        addressFilter = filterComboBox.Text;
+      foreach (DataGridViewRow r in dgv.Rows)
+        applyFilter(r);
+    }
+
+    // The grid is not bound, so rows are filtered by hiding them; null shows every row.
+    string addressFilter;
+    void applyFilter(DataGridViewRow r)
+    {
+      r.Visible = addressFilter == null || addressFilter == Convert.ToString(r.Cells[colAddr.Index].Value);
     }
 
     private void dgv_Scroll(object sender, ScrollEventArgs e)
@@ -223,6 +233,7 @@ namespace Galsanor.Comms.Win
         evt.address, evtText, Convert.ToString(evt.data?.Length), null, info);
 
       setRowHeight(row);
+      applyFilter(row);
 
       lastDisplayedEventTimestamp = evt.timestamp;
       rl.Add(row);
@@ -379,7 +390,7 @@ namespace Galsanor.Comms.Win
       {
         if (evt.evtType == MonitorEventType.DataRx)
         {
-          if (lastEvt != null && (lastEvt.evtType != MonitorEventType.DataRx || lastEvt.address != evt.address))
+          if (lastHex.Length == 0 || (lastEvt.evtType != MonitorEventType.DataRx || lastEvt.address != evt.address))
           {
             flushRxAcc(newRows);
             lastEvt = evt.Clone();
@@ -444,8 +455,9 @@ namespace Galsanor.Comms.Win
         dgv.Rows.AddRange(newRows);
 
       // Runs only after new rows arrive, so the view does not jump while the list is idle.
-      if (scrollToolStripButton.Checked && dgv.RowCount > 0)
-        dgv.FirstDisplayedScrollingRowIndex = dgv.RowCount - 1;
+      var lastVisible = dgv.Rows.GetLastRow(DataGridViewElementStates.Visible);
+      if (scrollToolStripButton.Checked && lastVisible >= 0)
+        dgv.FirstDisplayedScrollingRowIndex = lastVisible;
     }
 
     private void dgv_CellClick(object sender, DataGridViewCellEventArgs e)
@@ -962,6 +974,8 @@ namespace Galsanor.Comms.Win
 			this.filterComboBox.Name = "filterComboBox";
 			this.filterComboBox.Size = new System.Drawing.Size(180, 31);
 			this.filterComboBox.ToolTipText = "Фильтр";
+			this.filterComboBox.DropDown += new System.EventHandler(this.comboBox1_DropDown);
+			this.filterComboBox.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
 			// 
 			// clearToolStripButton
 			// 

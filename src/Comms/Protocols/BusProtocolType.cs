@@ -1,0 +1,8 @@
+namespace Galsanor.Comms.Protocols
+{
+  public enum BusProtocolType
+  {
+    SPBus,
+    M4,
+  }
+}
