@@ -47,6 +47,7 @@ namespace Galsanor.Comms.Win
       // At 144 DPI the factor is 1.5, which makes the row height 24 px and widens every column by
       // half.
       dpiScalingFactor = g.DpiX / 96.0;
+      g.Dispose();
       defaultRowHeight = (int)(16.0 * dpiScalingFactor);
       // A row must hold a whole line of the grid's font and the cell's padding, or Mono draws no
       // text in it.
@@ -341,6 +342,9 @@ namespace Galsanor.Comms.Win
         // of the list.
         ieHead = 0;
         lastRxTime = DateTime.MinValue;
+        lastHex.Clear();
+        lastTxt.Clear();
+        lastData.Clear();
         dgv.Rows.Clear();
         lastDisplayedEventTimestamp = DateTime.MinValue;
       }
@@ -519,7 +523,7 @@ namespace Galsanor.Comms.Win
 
       // Extended M4 frame: a 7-byte header whose little-endian length sits at bytes 5..6, then the
       // data, then a 2-byte CRC. For example, a length of 0x0005 means exactly 14 bytes.
-      if (rawPkt[0] == 0x10 && rawPkt[2] == 0x90)
+      if (rawPkt.Length > 6 && rawPkt[0] == 0x10 && rawPkt[2] == 0x90)
       {
         int len = ((int)rawPkt[6]) << 8 | rawPkt[5];
         var dataLen = 7 + len + 2;
@@ -820,14 +824,13 @@ namespace Galsanor.Comms.Win
         d.AutoUpgradeEnabled = true;
         if (d.ShowDialog(this) == DialogResult.OK)
         {
-          var fs = new FileStream(d.FileName, FileMode.Create);
+          using (var fs = new FileStream(d.FileName, FileMode.Create))
           lock (incomingEvents)
           {
             // The list is copied under the lock so that concurrent AddEvent calls cannot change it
             // while it is being written.
             serializer.Serialize(fs, incomingEvents.ToArray());
           }
-          fs.Close();
         }
       }
     }
@@ -845,20 +848,25 @@ namespace Galsanor.Comms.Win
         {
           using (new WaitCursor())
           {
-            var fs = new FileStream(d.FileName, FileMode.Open);
+            using (var fs = new FileStream(d.FileName, FileMode.Open))
             lock (incomingEvents)
             {
               // The timer stops so that a tick cannot pick up events while the grid is rebuilt.
               // Loaded events go to the grid only, not into incomingEvents, so a later Save does
               // not include them.
               timer.Enabled = false;
-              clearAll();
-              var evts = (MonitorEvent[])serializer.Deserialize(fs);
-              var newRows = createDgvRows(evts);
-              dgv.Rows.AddRange(newRows);
-              timer.Enabled = true;
+              try
+              {
+                clearAll();
+                var evts = (MonitorEvent[])serializer.Deserialize(fs);
+                var newRows = createDgvRows(evts);
+                dgv.Rows.AddRange(newRows);
+              }
+              finally
+              {
+                timer.Enabled = true;
+              }
             }
-            fs.Close();
 
             Text = title + " - " + d.FileName;
           }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
@@ -55,6 +56,25 @@ public class MonitorFormTests
       Assert.Equal("41 42", Cell(f, 0, "colEvent").Trim());
       Assert.Equal("AB", Cell(f, 0, "colInfo").Trim());
       Assert.Empty(Get<List<MonitorEvent>>(f, "incomingEvents"));
+
+      // A file that is no log fails to load, and leaves the file closed and the monitor running.
+      // The timer types the path into Mono's Open dialog and presses Open.
+      var bad = Path.GetTempFileName();
+      File.WriteAllText(bad, "not a log");
+      f.Show();
+      var answer = new System.Windows.Forms.Timer { Interval = 100 };
+      answer.Tick += (s, e) =>
+      {
+        answer.Stop();
+        var dialog = Application.OpenForms.Cast<Form>().Last();
+        dialog.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = bad;
+        ((Button)dialog.AcceptButton).PerformClick();
+      };
+      answer.Start();
+      Assert.Throws<TargetInvocationException>(() => Call(f, "toolStripButtonLoad_Click", null, EventArgs.Empty));
+      Assert.True(Get<System.Windows.Forms.Timer>(f, "timer").Enabled);
+      new FileStream(bad, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+      File.Delete(bad);
     }
   }
 
