@@ -147,15 +147,15 @@ namespace Galsanor.Comms.Win
       this.BringToFront();
     }
 
-    private void comboBox1_DropDown(object sender, EventArgs e)
+    private void filterComboBox_DropDown(object sender, EventArgs e)
     {
-      var ccs = CommMonitor.GetConnections();
+      var connections = CommMonitor.GetConnections();
       HashSet<string> keys = new HashSet<string>();
-      for (int i = 0; i < ccs.Length; i++)
+      for (int i = 0; i < connections.Length; i++)
       {
         // One entry per address, however many connections share it.
-        if (!keys.Contains(ccs[i].address))
-          keys.Add(ccs[i].address);
+        if (!keys.Contains(connections[i].address))
+          keys.Add(connections[i].address);
       }
 
       filterComboBox.Items.Clear();
@@ -163,7 +163,7 @@ namespace Galsanor.Comms.Win
       filterComboBox.Items.AddRange(keys.ToArray());
     }
 
-    private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
+    private void filterComboBox_SelectedIndexChanged(object sender, EventArgs e)
     {
       // filter events
       addressFilter = null;
@@ -982,8 +982,8 @@ namespace Galsanor.Comms.Win
 			this.filterComboBox.Name = "filterComboBox";
 			this.filterComboBox.Size = new System.Drawing.Size(180, 31);
 			this.filterComboBox.ToolTipText = "Фильтр";
-			this.filterComboBox.DropDown += new System.EventHandler(this.comboBox1_DropDown);
-			this.filterComboBox.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
+			this.filterComboBox.DropDown += new System.EventHandler(this.filterComboBox_DropDown);
+			this.filterComboBox.SelectedIndexChanged += new System.EventHandler(this.filterComboBox_SelectedIndexChanged);
 			// 
 			// clearToolStripButton
 			// 
