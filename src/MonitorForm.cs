@@ -542,7 +542,7 @@ namespace Galsanor.Comms.Win
     }
 
 
-    private void describePacket4(FlowDir fDir, byte[] buf, out string title, out string desc)
+    private void describeM4Packet(FlowDir fDir, byte[] buf, out string title, out string desc)
     {
       var sb = new StringBuilder();
       var pkt = new M4Packet();
@@ -554,25 +554,25 @@ namespace Galsanor.Comms.Win
       // checksum, and the loop step of 2 then jumps past it to the next frame start.
       for (i = 0; i < buf.Length; i += 2)
       {
-        var pp = i;
+        var frameStart = i;
 
-        pkt.NT = buf[pp + 1];
+        pkt.NT = buf[frameStart + 1];
 
-        pkt.FunctionCode = (M4Opcode)buf[pp + 2];
+        pkt.FunctionCode = (M4Opcode)buf[frameStart + 2];
         int len;
 
         if (pkt.FunctionCode == M4Opcode.AddrExt)
         {
           sb.AppendLine("=== пакет M4 ext (0x90) ===");
           pkt.Extended = true;
-          pkt.ID = buf[pp + 3];
-          pkt.Attributes = buf[pp + 4];
-          len = (buf[pp + 6] << 8) | buf[pp + 5];
-          pkt.FunctionCode = (M4Opcode)buf[pp + 7];
+          pkt.ID = buf[frameStart + 3];
+          pkt.Attributes = buf[frameStart + 4];
+          len = (buf[frameStart + 6] << 8) | buf[frameStart + 5];
+          pkt.FunctionCode = (M4Opcode)buf[frameStart + 7];
 
           pkt.Data = new byte[len - 1];
-          Array.Copy(buf, pp + 8, pkt.Data, 0, len - 1);
-          // After this, i = pp+8. Adding the data length then puts i on the CRC.
+          Array.Copy(buf, frameStart + 8, pkt.Data, 0, len - 1);
+          // After this, i = frameStart+8. Adding the data length then puts i on the CRC.
           i += 8; // emulates packet with length in NT field
         }
         else
@@ -595,8 +595,8 @@ namespace Galsanor.Comms.Win
             }
           }
           pkt.Data = new byte[m4legacyRespDataLen.Value];
-          Array.Copy(buf, pp + 3, pkt.Data, 0, m4legacyRespDataLen.Value);
-          // After this, i = pp+3. Adding the data length then puts i on the checksum byte.
+          Array.Copy(buf, frameStart + 3, pkt.Data, 0, m4legacyRespDataLen.Value);
+          // After this, i = frameStart+3. Adding the data length then puts i on the checksum byte.
           i += 3; // emulates packet with length in NT field
         }
 
@@ -661,16 +661,16 @@ namespace Galsanor.Comms.Win
                 }
                 else if (o is byte[])
                 {
-                  int len0 = ((byte[])o).Length;
+                  int valueLength = ((byte[])o).Length;
                   // Byte arrays of 256 bytes or more are summarised by their length instead of
                   // being dumped.
-                  if (len0 < 256)
+                  if (valueLength < 256)
                   {
                     dataValue = BitConverter.ToString(o as byte[]).Replace('-', ' ');
                   }
                   else
                   {
-                    dataValue = "[" + len0.ToString() + " bytes of data]";
+                    dataValue = "[" + valueLength.ToString() + " bytes of data]";
                   }
                 }
                 else
@@ -686,10 +686,10 @@ namespace Galsanor.Comms.Win
           }
 
           // The CRC is stored high byte first. It covers NT through the end of the data: 7 + data
-          // bytes starting at pp+1.
+          // bytes starting at frameStart+1.
           UInt16 crc16 = (UInt16)((buf[i] << 8) | buf[i + 1]);
           UInt16 crc16expected = 0;
-          Protocol.CRC16(ref crc16expected, buf, pp + 1, 7 + pkt.Data.Length);
+          Protocol.CRC16(ref crc16expected, buf, frameStart + 1, 7 + pkt.Data.Length);
           var crc16verify = crc16 == crc16expected ? "OK" : $"FAIL (ожидаемое 0x{crc16expected:X4})";
 
           sb.AppendLine();
@@ -701,8 +701,8 @@ namespace Galsanor.Comms.Win
 
           var cs = buf[i];
           // The 8-bit checksum covers NT, the function byte and the data: 2 + data bytes starting
-          // at pp+1.
-          var cs8 = Galsanor.Meters.Galsanor4.Checksum8(buf, pp + 1, 2 + pkt.Data.Length);
+          // at frameStart+1.
+          var cs8 = Galsanor.Meters.Galsanor4.Checksum8(buf, frameStart + 1, 2 + pkt.Data.Length);
           var verifyMessage = cs == cs8 ? "OK" : $"FAIL (ожидаемое 0x{cs8:X2})";
 
           sb.AppendLine();
@@ -716,7 +716,7 @@ namespace Galsanor.Comms.Win
 
     }
 
-    private void describePacket6(byte[] bytes, out string title, out string desc)
+    private void describeSPBusPacket(byte[] bytes, out string title, out string desc)
     {
       title = "--- магистральный протокол СПСеть ---";
       var bpkt = SPBusPacket.Parse(bytes);
@@ -734,23 +734,23 @@ namespace Galsanor.Comms.Win
 
       for (var j = 0; j < bpkt.Records.Count; j++)
       {
-        var tmps = new StringBuilder();
+        var fields = new StringBuilder();
         for (int i = 0; i < bpkt.Records[j].FieldCount; i++)
-          tmps.AppendFormat("'{0}', ", bpkt.Records[j].Fields[i]);
+          fields.AppendFormat("'{0}', ", bpkt.Records[j].Fields[i]);
         // Drops the trailing ", " after the last field.
-        if (tmps.Length > 0)
-          tmps.Remove(tmps.Length - 2, 2);
-        sb.AppendFormat("{0}\r\n", tmps);
+        if (fields.Length > 0)
+          fields.Remove(fields.Length - 2, 2);
+        sb.AppendFormat("{0}\r\n", fields);
       }
 
-      UInt16 crc16exptd = 0;
+      UInt16 crc16expected = 0;
       // The CRC covers everything from index 2 up to, but not including, the last two bytes. The
       // stored value is read high byte first.
-      Protocol.CRC16(ref crc16exptd, bytes, 2, bytes.Length - 4);
+      Protocol.CRC16(ref crc16expected, bytes, 2, bytes.Length - 4);
       var crc16 = BitConverter.ToUInt16(bytes, bytes.Length - 2);
       crc16 = (UInt16)((bytes[bytes.Length - 2] << 8) | bytes[bytes.Length - 1]);
       sb.AppendLine("---------");
-      sb.AppendFormat("CRC16 0x{0:X4} {1}\r\n", crc16, crc16 == crc16exptd ? "OK" : "FAIL");
+      sb.AppendFormat("CRC16 0x{0:X4} {1}\r\n", crc16, crc16 == crc16expected ? "OK" : "FAIL");
 
       desc = sb.ToString();
     }
@@ -776,7 +776,7 @@ namespace Galsanor.Comms.Win
 
         if (p == BusProtocolType.SPBus)
         {
-          describePacket6(bytes, out title, out description);
+          describeSPBusPacket(bytes, out title, out description);
         }
         else if (p == BusProtocolType.M4)
         {
@@ -793,7 +793,7 @@ namespace Galsanor.Comms.Win
           {
             throw new Exception("wrong event type");
           }
-          describePacket4(fd, bytes, out title, out description);
+          describeM4Packet(fd, bytes, out title, out description);
         }
       }
       catch (Exception x)
