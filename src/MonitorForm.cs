@@ -261,10 +261,10 @@ namespace Galsanor.Comms.Win
       // Rounds up to whole 32-byte lines and caps the row at 5 lines. For example, 70 bytes give 3
       // lines, which is 48 px at 96 DPI.
       int dataLines = ((evt.data.Length + DATA_WIDTH - 1) / DATA_WIDTH);
-      int neededWidth = Math.Min(MAX_LINES_IN_ROW * defaultRowHeight, dataLines * defaultRowHeight);
+      int neededHeight = Math.Min(MAX_LINES_IN_ROW * defaultRowHeight, dataLines * defaultRowHeight);
 
-      if (r.Height != neededWidth)
-        r.Height = neededWidth;
+      if (r.Height != neededHeight)
+        r.Height = neededHeight;
     }
     #endregion
 
