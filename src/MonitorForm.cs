@@ -33,9 +33,9 @@ namespace Galsanor.Comms.Win
       colInfo.DefaultCellStyle.WrapMode = DataGridViewTriState.True;
       colDataLength.DefaultCellStyle.WrapMode = DataGridViewTriState.True;
       dgv.AutoSizeRowsMode = DataGridViewAutoSizeRowsMode.None;
-      foreach (var c in dgv.Columns)
+      foreach (DataGridViewColumn c in dgv.Columns)
       {
-        ((DataGridViewColumn)c).AutoSizeMode = DataGridViewAutoSizeColumnMode.None;
+        c.AutoSizeMode = DataGridViewAutoSizeColumnMode.None;
       }
 
       dgv.Columns[colT.Index].DefaultCellStyle.Format = "HH:mm:ss.fff";
@@ -220,8 +220,7 @@ namespace Galsanor.Comms.Win
     void appendRowToList(List<DataGridViewRow> rl, MonitorEvent evt, string evtText, string info)
     {
       string deltaStr = string.Empty;
-      var dt = DateTime.MinValue;
-      dt = lastDisplayedEventTimestamp;
+      var dt = lastDisplayedEventTimestamp;
       if (dt != DateTime.MinValue)
         deltaStr = "+" + (evt.timestamp - dt).TotalSeconds.ToString("F3");
 
@@ -374,10 +373,8 @@ namespace Galsanor.Comms.Win
       {
         var evt = row.Cells[colEvtObj.Index].Value as MonitorEvent;
         if (evt == null) return;
-        Color color = Color.Black;
-        // When the type is missing, TryGetValue resets color to its default value, so the Black
-        // set above does not survive.
-        eventColors.TryGetValue(evt.evtType, out color);
+        // A type without a color gets the default value, Color.Empty.
+        eventColors.TryGetValue(evt.evtType, out var color);
 
         e.CellStyle.ForeColor = color;
       }
@@ -525,7 +522,7 @@ namespace Galsanor.Comms.Win
       // data, then a 2-byte CRC. For example, a length of 0x0005 means exactly 14 bytes.
       if (rawPkt.Length > 6 && rawPkt[0] == 0x10 && rawPkt[2] == 0x90)
       {
-        int len = ((int)rawPkt[6]) << 8 | rawPkt[5];
+        int len = rawPkt[6] << 8 | rawPkt[5];
         var dataLen = 7 + len + 2;
         if (dataLen == rawPkt.Length)
           return BusProtocolType.M4;
@@ -622,7 +619,7 @@ namespace Galsanor.Comms.Win
               byte tag = pkt.Data[j];
               // ParseTag returns the number of bytes it consumed, which becomes the step to the
               // next tag.
-              int bytesParsed = Galsanor.Meters.Galsanor4M.ParseTag(pkt.Data, j, out o);
+              int bytesParsed = Galsanor4M.ParseTag(pkt.Data, j, out o);
 
               string dataUnit = "";
               string dataValue = "";
@@ -702,7 +699,7 @@ namespace Galsanor.Comms.Win
           var cs = buf[i];
           // The 8-bit checksum covers NT, the function byte and the data: 2 + data bytes starting
           // at frameStart+1.
-          var cs8 = Galsanor.Meters.Galsanor4.Checksum8(buf, frameStart + 1, 2 + pkt.Data.Length);
+          var cs8 = Galsanor4.Checksum8(buf, frameStart + 1, 2 + pkt.Data.Length);
           var verifyMessage = cs == cs8 ? "OK" : $"FAIL (ожидаемое 0x{cs8:X2})";
 
           sb.AppendLine();
@@ -747,8 +744,7 @@ namespace Galsanor.Comms.Win
       // The CRC covers everything from index 2 up to, but not including, the last two bytes. The
       // stored value is read high byte first.
       Protocol.CRC16(ref crc16expected, bytes, 2, bytes.Length - 4);
-      var crc16 = BitConverter.ToUInt16(bytes, bytes.Length - 2);
-      crc16 = (UInt16)((bytes[bytes.Length - 2] << 8) | bytes[bytes.Length - 1]);
+      var crc16 = (UInt16)((bytes[bytes.Length - 2] << 8) | bytes[bytes.Length - 1]);
       sb.AppendLine("---------");
       sb.AppendFormat("CRC16 0x{0:X4} {1}\r\n", crc16, crc16 == crc16expected ? "OK" : "FAIL");
 
