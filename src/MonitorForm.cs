@@ -306,7 +306,7 @@ namespace Galsanor.Comms.Win
     {
       if (lastEvt != null && lastHex.Length > 0)
       {
-        string hexs = toLines(lastHex.ToString(), 96);
+        string hexs = toLines(lastHex.ToString(), 3 * DATA_WIDTH);
         string txts = toLines(lastTxt.ToString(), DATA_WIDTH);
         lastEvt.data = lastData.ToArray();
         appendRowToList(ldr, lastEvt, hexs, txts);
@@ -520,7 +520,7 @@ namespace Galsanor.Comms.Win
 
       // Extended M4 frame: a 7-byte header whose little-endian length sits at bytes 5..6, then the
       // data, then a 2-byte CRC. For example, a length of 0x0005 means exactly 14 bytes.
-      if (rawPkt.Length > 6 && rawPkt[0] == 0x10 && rawPkt[2] == 0x90)
+      if (rawPkt.Length > 6 && rawPkt[0] == 0x10 && rawPkt[2] == (byte)M4Opcode.AddrExt)
       {
         int len = rawPkt[6] << 8 | rawPkt[5];
         var dataLen = 7 + len + 2;
