@@ -522,8 +522,8 @@ namespace Galsanor.Comms.Win
       if (rawPkt.Length > 6 && rawPkt[0] == 0x10 && rawPkt[2] == (byte)M4Opcode.AddrExt)
       {
         int len = rawPkt[6] << 8 | rawPkt[5];
-        var dataLen = 7 + len + 2;
-        if (dataLen == rawPkt.Length)
+        var frameLen = 7 + len + 2;
+        if (frameLen == rawPkt.Length)
           return BusProtocolType.M4;
       }
 
